@@ -132,11 +132,11 @@ namespace Google.GData.YouTube
         internal List<XmlElement> Videos(Uri feed)
         {
             string[] parts = Parts(feed);
-            string owner = User(parts[1]).GetAttribute("username");
+            XmlElement user = User(parts[1]);
             List<XmlElement> videos = new List<XmlElement>();
             if (parts[2] == "favorites")
             {
-                foreach (XmlElement favorite in User(parts[1]).SelectNodes("favorite"))
+                foreach (XmlElement favorite in user.SelectNodes("favorite"))
                 {
                     XmlElement video = Find(favorite.GetAttribute("video"));
                     if (video != null)
@@ -149,7 +149,7 @@ namespace Google.GData.YouTube
             {
                 foreach (XmlElement video in Doc.DocumentElement.SelectNodes("video"))
                 {
-                    if (video.GetAttribute("owner") == owner && Visible(video))
+                    if (video.GetAttribute("owner") == user.GetAttribute("username") && Visible(video))
                     {
                         videos.Add(video);
                     }
