@@ -214,8 +214,8 @@ namespace RZYoutubeService
         private string g_playVideoHtmDir = "YoutubePlayVideoHtm";
         private string g_videoXmlInfoDir = "YoutubeVideoXmlInfo";
 
-        private string g_rzUserPW = "YOUR_PASSWORD";
-        private string g_rzEmail = "sample.user@example.com";
+        private string g_rzUserPW = System.Configuration.ConfigurationManager.AppSettings["rzUserPW"];
+        private string g_rzEmail = System.Configuration.ConfigurationManager.AppSettings["rzEmail"];
         private string g_rzYoutubeUserName = "sampleuser";
 
         private string g_userPW = "";
@@ -694,6 +694,7 @@ namespace RZYoutubeService
             if (m_lpUploadMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hUploadMapFile);
+                m_hUploadMapFile = IntPtr.Zero;
                 MessageBox.Show("MapViewOfFile failed");
                 return false;
             }
@@ -730,6 +731,7 @@ namespace RZYoutubeService
             if (m_lpYouMFreshMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hYouMFreshMapFile);
+                m_hYouMFreshMapFile = IntPtr.Zero;
                 MessageBox.Show("Youtube manager fresh MapViewOfFile failed");
                 return false;
             }
@@ -752,6 +754,7 @@ namespace RZYoutubeService
             if (m_lpYouLoginMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hYouLoginMapFile);
+                m_hYouLoginMapFile = IntPtr.Zero;
                 MessageBox.Show("Youtube login MapViewOfFile failed");
                 return false;
             }
@@ -774,6 +777,7 @@ namespace RZYoutubeService
             if (m_lpYouUploadLoginMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hYouUploadLoginMapFile);
+                m_hYouUploadLoginMapFile = IntPtr.Zero;
                 MessageBox.Show("Youtube upload login MapViewOfFile failed");
                 return false;
             }
@@ -792,6 +796,7 @@ namespace RZYoutubeService
             if (m_lpYouAdVideoMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hYouAdVideoMapFile);
+                m_hYouAdVideoMapFile = IntPtr.Zero;
                 MessageBox.Show("Youtube get AD video MapViewOfFile failed");
                 return false;
             }
@@ -866,6 +871,7 @@ namespace RZYoutubeService
             if (m_lpYouManagerVideoMapFileData == IntPtr.Zero)
             {
                 CloseHandle(m_hYouManagerVideoMapFile);
+                m_hYouManagerVideoMapFile = IntPtr.Zero;
                 MessageBox.Show("Youtube manager video MapViewOfFile failed");
                 return false;
             }
@@ -947,6 +953,11 @@ namespace RZYoutubeService
 
         private void Form1_FormClosed(object sender, FormClosedEventArgs e)
         {
+            timerUploadVideo.Stop();
+            timerYouMFresh.Stop();
+            timerYouLogin.Stop();
+            timerYouAdVideo.Stop();
+            timerManagerVideo.Stop();
             ReleaseUploadMemMapFile();
             ReleaseYouMFreshMemMapFile();
             ReleaseYouLoginMemMapFile();
@@ -973,20 +984,30 @@ namespace RZYoutubeService
             }
             return startIndex;
         }
-        private void freshUploadVideosXml()
+        private unsafe void freshUploadVideosXml()
         {
-            string startIndex = getStartIndexOfUpload();
-            if (startIndex == "") {
-                startIndex = getUploadVideoStartIndex;
+            try
+            {
+                string startIndex = getStartIndexOfUpload();
+                if (startIndex == "") {
+                    startIndex = getUploadVideoStartIndex;
+                }
+                YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
+                settings.Timeout = 86400000; //24h
+                request = new YouTubeRequest(settings);
+                string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/uploads?max-results=50&start-index="
+                                  + startIndex;
+                YouTubeQuery query = new YouTubeQuery(feedurl);
+                Feed<Google.YouTube.Video> feed = request.Get<Google.YouTube.Video>(query);
+                createVideosXmlSimpleInfo(feed, "uploadvideos.xml", true, true);
             }
-            YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
-            settings.Timeout = 86400000; //24h
-            request = new YouTubeRequest(settings);
-            string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/uploads?max-results=50&start-index="
-                              + startIndex;
-            YouTubeQuery query = new YouTubeQuery(feedurl);
-            Feed<Google.YouTube.Video> feed = request.Get<Google.YouTube.Video>(query);
-            createVideosXmlSimpleInfo(feed, "uploadvideos.xml", true, true);
+            catch (System.Exception err)
+            {
+                if (IntPtr.Zero != (IntPtr)pYouMFreshProcessInfo)
+                {
+                    (*pYouMFreshProcessInfo).bYouMFreshError = true;
+                }
+            }
         }
 
         //Get favoritesvideos xml
@@ -1008,32 +1029,52 @@ namespace RZYoutubeService
             }
             return startIndex;
         }
-        private void getFavoriteVideos()
+        private unsafe void getFavoriteVideos()
         {
-            string startIndex = getStartIndexOfFavorite();
-            if (startIndex == "")
+            try
             {
-                startIndex = getFavoriteVideoStartIndex;
+                string startIndex = getStartIndexOfFavorite();
+                if (startIndex == "")
+                {
+                    startIndex = getFavoriteVideoStartIndex;
+                }
+                YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
+                settings.Timeout = 86400000; //24h
+                request = new YouTubeRequest(settings);
+                string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/favorites?max-results=50&start-index="
+                                  + startIndex;
+                YouTubeQuery query = new YouTubeQuery(feedurl);
+                Feed<Google.YouTube.Video> feed = request.Get<Google.YouTube.Video>(query);
+                createVideosXmlSimpleInfo(feed, "favoritesvideos.xml", true, true);
             }
-            YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
-            settings.Timeout = 86400000; //24h
-            request = new YouTubeRequest(settings);
-            string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/favorites?max-results=50&start-index="
-                              + startIndex;
-            YouTubeQuery query = new YouTubeQuery(feedurl);
-            Feed<Google.YouTube.Video> feed = request.Get<Google.YouTube.Video>(query);
-            createVideosXmlSimpleInfo(feed, "favoritesvideos.xml", true, true);
+            catch (System.Exception err)
+            {
+                if (IntPtr.Zero != (IntPtr)pYouMFreshProcessInfo)
+                {
+                    (*pYouMFreshProcessInfo).bYouMFreshError = true;
+                }
+            }
         }
 
         //Get friends xml
-        private void getFriendsOfUser()
+        private unsafe void getFriendsOfUser()
         {
-            YouTubeService request = new YouTubeService(g_applicationName, g_client, g_developerKey);
-            request.setUserCredentials(g_email, g_userPW); 
-            string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/contacts?v=2";
-            YouTubeQuery query = new YouTubeQuery(feedurl);
-            FriendsFeed friendsfeed = request.GetFriends(query); 
-            createFriendsXmlFile(friendsfeed, "friendsofuser.xml", true);
+            try
+            {
+                YouTubeService request = new YouTubeService(g_applicationName, g_client, g_developerKey);
+                request.setUserCredentials(g_email, g_userPW); 
+                string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/contacts?v=2";
+                YouTubeQuery query = new YouTubeQuery(feedurl);
+                FriendsFeed friendsfeed = request.GetFriends(query); 
+                createFriendsXmlFile(friendsfeed, "friendsofuser.xml", true);
+            }
+            catch (System.Exception err)
+            {
+                if (IntPtr.Zero != (IntPtr)pYouMFreshProcessInfo)
+                {
+                    (*pYouMFreshProcessInfo).bYouMFreshError = true;
+                }
+            }
         }
 
         //Get userprofile
@@ -1584,7 +1625,7 @@ namespace RZYoutubeService
             htmWriter.WriteLine("<script type=\"text/javascript\">");
             htmWriter.WriteLine("var params = { allowScriptAccess: \"always\", bgcolor: \"#000000\" };");
             htmWriter.WriteLine("var atts = { id: \"myytplayer\" };");
-            string playScript = "swfobject.embedSWF(\"http://www.youtube.com/v/" + videoId + "?border=0&amp;enablejsapi=1&amp;playerapiid=ytplayer\","
+            string playScript = "swfobject.embedSWF(\"http://www.youtube.com/v/" + videoId + "?border=0&enablejsapi=1&playerapiid=ytplayer\","
                                 +"\"ytapiplayer\", \"100%\", \"100%\", \"8\", null, null, params, atts);";
             htmWriter.WriteLine(playScript);
             htmWriter.WriteLine("</script>");
@@ -1712,6 +1753,7 @@ namespace RZYoutubeService
             {
                 YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
                 settings.Timeout = 86400000; //24h
+                settings.AutoPaging = true;
                 request = new YouTubeRequest(settings);
 
                 string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/favorites";
@@ -1807,6 +1849,7 @@ namespace RZYoutubeService
         {
             YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
             settings.Timeout = 86400000; //24h
+            settings.AutoPaging = true;
             request = new YouTubeRequest(settings);
 
             string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/uploads";

@@ -40,6 +40,24 @@ namespace RZYoutubeService.Tests
             File.WriteAllText(Path.Combine(Dir, file), text);
         }
 
+        // Appends count public uploads of alice (A1iceFill00, ...) to the store, each also her favorite,
+        // so that the last ones stand beyond the first page (25) of her uploads and favorites feeds.
+        public void AddVideos(int count)
+        {
+            XmlDocument store = Xml("store/youtube.xml");
+            XmlNode alice = store.SelectSingleNode("//account[@username='alice']");
+            for (int i = 0; i < count; i++)
+            {
+                XmlElement video = (XmlElement)store.SelectSingleNode("//video[@id='A1icesVid01']").CloneNode(true);
+                video.SetAttribute("id", "A1iceFill" + i.ToString("00"));
+                store.DocumentElement.AppendChild(video);
+                XmlElement favorite = store.CreateElement("favorite");
+                favorite.SetAttribute("video", video.GetAttribute("id"));
+                alice.AppendChild(favorite);
+            }
+            store.Save(Store);
+        }
+
         public bool Exists(string path)
         {
             return File.Exists(Path.Combine(Dir, path)) || Directory.Exists(Path.Combine(Dir, path));

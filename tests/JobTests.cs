@@ -30,6 +30,12 @@ namespace RZYoutubeService.Tests
             return doc.SelectNodes("/*/video/videoid").Cast<XmlNode>().Select(id => id.InnerText).ToArray();
         }
 
+        // The ids of the first count videos App.AddVideos adds.
+        static string[] Fills(int count)
+        {
+            return Enumerable.Range(0, count).Select(i => "A1iceFill" + i.ToString("00")).ToArray();
+        }
+
         static XmlNode Video(XmlDocument doc, string id)
         {
             return doc.SelectSingleNode("/*/video[videoid='" + id + "']");
@@ -155,18 +161,32 @@ namespace RZYoutubeService.Tests
             }
         }
 
+        [Theory]
+        [InlineData("freshuploadvideocmd")]
+        [InlineData("getfavoritevideoscmd")]
+        [InlineData("getfriendsofuser")]
+        public void ListWithAWrongPasswordSetsError(string cmdType)
+        {
+            using (App app = new App())
+            {
+                app.Auth("authentication_unicode.xml", "xspoh");
+                Assert.Equal(Error, app.Run(cmdType));
+            }
+        }
+
         [Fact]
         public void DeleteVideoRemovesTheUploadsWithTheirNodesPicturesAndPages()
         {
             using (App app = new App())
             {
+                app.AddVideos(25);
                 Assert.Equal(Finished, app.Run("freshuploadvideocmd"));
-                app.Write("YoutubeCmdInfo/deletevideocmd.xml", "<deletevideos><videoid>A1icesVid01</videoid><videoid>A1icesVid02</videoid></deletevideos>");
+                app.Write("YoutubeCmdInfo/deletevideocmd.xml", "<deletevideos><videoid>A1icesVid01</videoid><videoid>A1icesVid02</videoid><videoid>A1iceFill24</videoid></deletevideos>");
                 Assert.Equal(Finished, app.Run("deletevideocmd"));
-                Assert.Equal(new[] { "A1icesVid03" }, Ids(app.Xml("YoutubeVideoXmlInfo/uploadvideos.xml")));
+                Assert.Equal(new[] { "A1icesVid03" }.Concat(Fills(24)), Ids(app.Xml("YoutubeVideoXmlInfo/uploadvideos.xml")));
                 Assert.False(app.Exists("YoutubeVideoPic/uploadvideos/A1icesVid01"));
                 Assert.False(app.Exists("YoutubePlayVideoHtm/uploadvideos/A1icesVid02.htm"));
-                Assert.Null(app.Xml("store/youtube.xml").SelectSingleNode("//video[@id='A1icesVid01' or @id='A1icesVid02']"));
+                Assert.Null(app.Xml("store/youtube.xml").SelectSingleNode("//video[@id='A1icesVid01' or @id='A1icesVid02' or @id='A1iceFill24']"));
             }
         }
 
@@ -231,15 +251,17 @@ namespace RZYoutubeService.Tests
         {
             using (App app = new App())
             {
+                app.AddVideos(25);
                 Assert.Equal(Finished, app.Run("getfavoritevideoscmd"));
-                app.Write("YoutubeCmdInfo/deletefavoritevideocmd.xml", "<deletefavoritevideo><videoid>B0bsVideo01</videoid></deletefavoritevideo>");
+                app.Write("YoutubeCmdInfo/deletefavoritevideocmd.xml", "<deletefavoritevideo><videoid>B0bsVideo01</videoid><videoid>A1iceFill24</videoid></deletefavoritevideo>");
                 Assert.Equal(Finished, app.Run("deletefavoritevideocmd"));
-                Assert.Empty(Ids(app.Xml("YoutubeVideoXmlInfo/favoritesvideos.xml")));
+                Assert.Equal(Fills(24), Ids(app.Xml("YoutubeVideoXmlInfo/favoritesvideos.xml")));
                 Assert.False(app.Exists("YoutubeVideoPic/favoritesvideos/B0bsVideo01"));
                 Assert.False(app.Exists("YoutubePlayVideoHtm/favoritesvideos/B0bsVideo01.htm"));
                 XmlDocument store = app.Xml("store/youtube.xml");
-                Assert.Null(store.SelectSingleNode("//favorite"));
+                Assert.Null(store.SelectSingleNode("//favorite[@video='B0bsVideo01' or @video='A1iceFill24']"));
                 Assert.NotNull(store.SelectSingleNode("//video[@id='B0bsVideo01']"));
+                Assert.NotNull(store.SelectSingleNode("//video[@id='A1iceFill24']"));
             }
         }
 
@@ -255,6 +277,11 @@ namespace RZYoutubeService.Tests
                 Assert.Equal("Rehearsal", Video(videos, "B0bsVideo02")["title"].InnerText);
                 Assert.True(app.Exists("YoutubeVideoPic/getadvideoinfo/A1icesVid01/default.jpg"));
                 Assert.True(app.Exists("YoutubePlayVideoHtm/getadvideoinfo/B0bsVideo02.htm"));
+                // no stored credentials: the account in the exe's settings signs in
+                string config = Path.Combine(app.Dir, "RZYoutubeService.exe.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("sample.user@example.com", "bob@example.com").Replace("YOUR_PASSWORD", "builder"));
+                File.Delete(Path.Combine(app.Dir, "YoutubeCmdInfo/authentication_unicode.xml"));
+                Assert.Equal(Finished, app.Run("getadvideoinfocmd"));
             }
         }
     }

@@ -60,8 +60,8 @@ namespace Google.GData.YouTube
             return path.Substring(path.IndexOf("/feeds/api/") + "/feeds/api/".Length).Split('/');
         }
 
-        // One page of a feed: start-index counts from 1, max-results defaults to 25.
-        internal static List<T> Page<T>(IEnumerable<T> all, Uri feed)
+        // One page of a feed (or all pages): start-index counts from 1, max-results defaults to 25.
+        internal static List<T> Page<T>(IEnumerable<T> all, Uri feed, bool allPages = false)
         {
             int start = 1, max = 25;
             foreach (string pair in feed.Query.TrimStart('?').Split('&'))
@@ -70,7 +70,7 @@ namespace Google.GData.YouTube
                 if (nameValue[0] == "start-index") start = int.Parse(nameValue[1]);
                 if (nameValue[0] == "max-results") max = int.Parse(nameValue[1]);
             }
-            return all.Skip(start - 1).Take(max).ToList();
+            return all.Skip(start - 1).Take(allPages ? int.MaxValue : max).ToList();
         }
 
         internal XmlElement User(string name)
@@ -129,7 +129,7 @@ namespace Google.GData.YouTube
         }
 
         // users/NAME/uploads or users/NAME/favorites (a favorite that is gone or now private is left out)
-        internal List<XmlElement> Videos(Uri feed)
+        internal List<XmlElement> Videos(Uri feed, bool allPages)
         {
             string[] parts = Parts(feed);
             XmlElement user = User(parts[1]);
@@ -159,7 +159,7 @@ namespace Google.GData.YouTube
             {
                 throw new ArgumentException("Unknown feed " + feed);
             }
-            return Page(videos, feed);
+            return Page(videos, feed, allPages);
         }
 
         internal string NewVideoId()

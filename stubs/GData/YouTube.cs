@@ -24,6 +24,9 @@ namespace Google.YouTube
         }
 
         public int Timeout { get; set; }
+
+        // Feeds then hold every entry from the start index on, not one page.
+        public bool AutoPaging { get; set; }
     }
 
     public class Video
@@ -84,8 +87,11 @@ namespace Google.YouTube
 
     public class YouTubeRequest
     {
+        readonly bool autoPaging;
+
         public YouTubeRequest(YouTubeRequestSettings settings)
         {
+            autoPaging = settings.AutoPaging;
             Service = new YouTubeService(settings.ApplicationName, settings.Client, settings.DeveloperKey);
             Service.setUserCredentials(settings.UserName, settings.Password);
         }
@@ -111,7 +117,7 @@ namespace Google.YouTube
             string[] parts = Store.Parts(query.Uri);
             string favoriteOf = parts[2] == "favorites" ? store.User(parts[1]).GetAttribute("username") : null;
             Feed<T> feed = new Feed<T>();
-            foreach (XmlElement video in store.Videos(query.Uri))
+            foreach (XmlElement video in store.Videos(query.Uri, autoPaging))
             {
                 feed.Entries.Add((T)new Video(video, store, favoriteOf));
             }
