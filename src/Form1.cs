@@ -76,7 +76,7 @@ namespace RZYoutubeService
         const Int32 FILE_MAP_COPY = 0x0001;
         const Int32 FILE_MAP_WRITE = 0x0002;
         const Int32 FILE_MAP_READ = 0x0004;
-        const Int32 FILE_MAP_ALL_ACCESS = 0x0002 + 0x0004;
+        const Int32 FILE_MAP_ALL_ACCESS = FILE_MAP_WRITE + FILE_MAP_READ;
         const Int32 PAGE_READONLY = 0x02;
         const Int32 PAGE_READWRITE = 0x04;
         const Int32 PAGE_WRITECOPY = 0x08;
@@ -305,8 +305,7 @@ namespace RZYoutubeService
                     string uploadIndex = "";
                     if (OpenMemMapFile())
                     { 
-                        int hd = (*pUploadProcessInfo).nYoutubeUploadIndex;
-                        uploadIndex = Convert.ToString(hd);
+                        uploadIndex = Convert.ToString((*pUploadProcessInfo).nYoutubeUploadIndex);
                     }
                     parseUploadVideoCmdXmlAndExcute(uploadIndex + "_unicode.xml");
                     break;
@@ -364,8 +363,7 @@ namespace RZYoutubeService
             {
                 charArray[i] = Convert.ToChar(Convert.ToInt32(charArray[i]) - 1);
             }
-            string decodeStr = new string(charArray);
-            return decodeStr;
+            return new string(charArray);
         }
 
         public void readAuthXml()
