@@ -1101,7 +1101,7 @@ namespace RZYoutubeService
         {
             try
             {
-                //Create user.xml
+                //Create tempuser.xml
                 XmlTextWriter userSaver = new XmlTextWriter(g_AppPath + "tempuser.xml", System.Text.Encoding.UTF8);
                 profile.SaveToXml(userSaver);
                 userSaver.Flush();
@@ -1245,7 +1245,7 @@ namespace RZYoutubeService
                     XmlElement video = xmlDoc.CreateElement("video");
                     videos.AppendChild(video);
                     createSimpleVideoNode(xmlDoc, video, entry);
-                    //Delete templevideo.xml
+                    //Delete tempvideo.xml
                     if (File.Exists(g_AppPath + "tempVideo.xml"))
                     {
                         File.Delete(g_AppPath + "tempVideo.xml");
