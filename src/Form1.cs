@@ -1882,38 +1882,38 @@ namespace RZYoutubeService
         //Delete upload video's xml
         private void deleteUploadVideosXmlNode(string deleteVideoId)
         {
-            XmlDocument xmlUsers = new XmlDocument();
-            xmlUsers.XmlResolver = null;
-            xmlUsers.Load(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos" + ".xml");
-            System.Xml.XmlNodeList nodelist = xmlUsers.DocumentElement.ChildNodes; //Parent
+            XmlDocument xmlVideos = new XmlDocument();
+            xmlVideos.XmlResolver = null;
+            xmlVideos.Load(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos.xml");
+            System.Xml.XmlNodeList nodelist = xmlVideos.DocumentElement.ChildNodes; //Parent
             foreach (XmlNode temp in nodelist)
             {
                 XmlNode xnl = temp.SelectSingleNode("videoid");
                 if (xnl.InnerText == deleteVideoId)
                 {
-                    xmlUsers.DocumentElement.RemoveChild(temp);
+                    xmlVideos.DocumentElement.RemoveChild(temp);
                     break;
                 }
             }
-            xmlUsers.Save(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos" + ".xml");
+            xmlVideos.Save(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos.xml");
         }
         //Delete favorites video's xml
         private void deleteFavoritesVideosXmlNode(string deleteVideoId)
         {
-            XmlDocument xmlUsers = new XmlDocument();
-            xmlUsers.XmlResolver = null;
-            xmlUsers.Load(g_AppPath + g_videoXmlInfoDir + "\\favoritesvideos" + ".xml");
-            System.Xml.XmlNodeList nodelist = xmlUsers.DocumentElement.ChildNodes; //Parent
+            XmlDocument xmlVideos = new XmlDocument();
+            xmlVideos.XmlResolver = null;
+            xmlVideos.Load(g_AppPath + g_videoXmlInfoDir + "\\favoritesvideos.xml");
+            System.Xml.XmlNodeList nodelist = xmlVideos.DocumentElement.ChildNodes; //Parent
             foreach (XmlNode temp in nodelist)
             {
                 XmlNode xnl = temp.SelectSingleNode("videoid");
                 if (xnl.InnerText == deleteVideoId)
                 {
-                    xmlUsers.DocumentElement.RemoveChild(temp);
+                    xmlVideos.DocumentElement.RemoveChild(temp);
                     break;
                 }
             }
-            xmlUsers.Save(g_AppPath + g_videoXmlInfoDir + "\\favoritesvideos" + ".xml");
+            xmlVideos.Save(g_AppPath + g_videoXmlInfoDir + "\\favoritesvideos.xml");
         }
         //Add one video node to favorites video's xml
         private void addFavoritesVideosXmlNode(Google.YouTube.Video videoEntry, string xmlFileName, bool getVideoPic, bool createPlayVideoHtm)
@@ -2140,10 +2140,10 @@ namespace RZYoutubeService
 
         private void updateUploadVideosXml(modifyVideoInfo video)
         {
-            XmlDocument xmlUsers = new XmlDocument();
-            xmlUsers.XmlResolver = null;
-            xmlUsers.Load(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos" + ".xml");
-            System.Xml.XmlNodeList nodelist = xmlUsers.DocumentElement.ChildNodes; //Parent
+            XmlDocument xmlVideos = new XmlDocument();
+            xmlVideos.XmlResolver = null;
+            xmlVideos.Load(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos.xml");
+            System.Xml.XmlNodeList nodelist = xmlVideos.DocumentElement.ChildNodes; //Parent
             foreach (XmlNode temp in nodelist)
             {
                 XmlNode xnl = temp.SelectSingleNode("videoid");
@@ -2174,7 +2174,7 @@ namespace RZYoutubeService
                     break;
                 }
             }
-            xmlUsers.Save(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos" + ".xml");
+            xmlVideos.Save(g_AppPath + g_videoXmlInfoDir + "\\uploadvideos.xml");
         }
 
 
