@@ -621,9 +621,9 @@ namespace RZYoutubeService
                 string username=entry.UserName;
                 Uri videoEntryUrl = new Uri("http://gdata.youtube.com/feeds/api/users/"
                     + username + "/uploads/" + createdVideo.VideoId.ToString());
-                Google.YouTube.Video testVideo = request.Retrieve<Google.YouTube.Video>(videoEntryUrl);
+                Google.YouTube.Video uploadedVideo = request.Retrieve<Google.YouTube.Video>(videoEntryUrl);
                 
-                IEnumerator<IExtensionElementFactory> iEIniter = testVideo.YouTubeEntry.ExtensionElements.GetEnumerator();
+                IEnumerator<IExtensionElementFactory> iEIniter = uploadedVideo.YouTubeEntry.ExtensionElements.GetEnumerator();
                 iEIniter.MoveNext();
                 IExtensionElementFactory iE = iEIniter.Current;
                 while (iE != null)
@@ -671,7 +671,7 @@ namespace RZYoutubeService
                     iEIniter.MoveNext();
                     iE = iEIniter.Current;
                 }
-                request.Update(testVideo);
+                request.Update(uploadedVideo);
             }
             catch (System.Exception ex)
             {
@@ -1059,11 +1059,11 @@ namespace RZYoutubeService
         {
             try
             {
-                YouTubeService request = new YouTubeService(g_applicationName, g_client, g_developerKey);
-                request.setUserCredentials(g_email, g_userPW); 
+                YouTubeService service = new YouTubeService(g_applicationName, g_client, g_developerKey);
+                service.setUserCredentials(g_email, g_userPW); 
                 string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/contacts?v=2";
                 YouTubeQuery query = new YouTubeQuery(feedurl);
-                FriendsFeed friendsfeed = request.GetFriends(query); 
+                FriendsFeed friendsfeed = service.GetFriends(query); 
                 createFriendsXmlFile(friendsfeed, "friendsofuser.xml", true);
             }
             catch (System.Exception err)
@@ -1192,15 +1192,15 @@ namespace RZYoutubeService
                 int indx = xmlFileName.LastIndexOf(".");
                 string subDir = xmlFileName.Substring(0, indx);
                 XmlDocument xmlDoc = new XmlDocument();
-                XmlElement friend = xmlDoc.CreateElement(subDir);
-                xmlDoc.AppendChild(friend);
+                XmlElement friendList = xmlDoc.CreateElement(subDir);
+                xmlDoc.AppendChild(friendList);
                 foreach (FriendsEntry entry in friends.Entries)
                 {
-                    XmlElement video = xmlDoc.CreateElement("friend");
-                    friend.AppendChild(video);
-                    appendChildXmlNode(xmlDoc, video, "username", entry.UserName);
-                    appendChildXmlNode(xmlDoc, video, "status", entry.Status);
-                    appendChildXmlNode(xmlDoc, video, "url", entry.AlternateUri.ToString());
+                    XmlElement friend = xmlDoc.CreateElement("friend");
+                    friendList.AppendChild(friend);
+                    appendChildXmlNode(xmlDoc, friend, "username", entry.UserName);
+                    appendChildXmlNode(xmlDoc, friend, "status", entry.Status);
+                    appendChildXmlNode(xmlDoc, friend, "url", entry.AlternateUri.ToString());
 
                 }
                 xmlDoc.Save(xmlDirPath + "\\" + xmlFileName);
@@ -1800,24 +1800,24 @@ namespace RZYoutubeService
         {
             try
             {
-                YouTubeService request = new YouTubeService(g_applicationName, g_client, g_developerKey);
-                request.setUserCredentials(g_email, g_userPW);
+                YouTubeService service = new YouTubeService(g_applicationName, g_client, g_developerKey);
+                service.setUserCredentials(g_email, g_userPW);
 
                 string feedurl = "http://gdata.youtube.com/feeds/api/users/" + g_youtubeUserName + "/favorites";
                 foreach (string tmp in videoList)
                 {
                     string videoUrl = "http://gdata.youtube.com/feeds/api/videos/" + tmp;
-                    YouTubeEntry entry = (YouTubeEntry)request.Get(videoUrl);
+                    YouTubeEntry entry = (YouTubeEntry)service.Get(videoUrl);
                 
                     //add favorite video
-                    request.Insert(new Uri(feedurl), entry);     
+                    service.Insert(new Uri(feedurl), entry);     
 
                     //get favorite video info
                     YouTubeRequestSettings settings = new YouTubeRequestSettings(g_applicationName, g_client, g_developerKey, g_email, g_userPW);
                     settings.Timeout = 86400000; //24h
-                    this.request = new YouTubeRequest(settings);
+                    request = new YouTubeRequest(settings);
                     Uri videoEntryUrl = new Uri("http://gdata.youtube.com/feeds/api/videos/" + tmp);
-                    Google.YouTube.Video myvideo = this.request.Retrieve<Google.YouTube.Video>(videoEntryUrl);
+                    Google.YouTube.Video myvideo = request.Retrieve<Google.YouTube.Video>(videoEntryUrl);
 
 
                     string xmlDirPath = g_AppPath + g_videoXmlInfoDir;
